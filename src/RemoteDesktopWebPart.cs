@@ -260,6 +260,7 @@ namespace Microsoft.RemoteDesktop
             EventArgs e)
         {
             this.CreateRdpObject();
+            this.OnSubmit(e);
         }
 
         /// <summary>

@@ -131,6 +131,16 @@ public class RemoteDesktopWebPartTests
     }
 
     [Fact]
+    public void ConnectRaisesSubmit()
+    {
+        RemoteDesktopWebPart part = Host(new RemoteDesktopWebPart());
+        object sender = null;
+        part.Submit += delegate(object s, EventArgs e) { sender = s; };
+        Connect(part, "ts05", "1");
+        Assert.Same(part, sender);
+    }
+
+    [Fact]
     public void SavedUserNameTicksLogonEvenWhenEmptyButNullDoesNot()
     {
         RemoteDesktopWebPart part = Host(new RemoteDesktopWebPart { UserName = "" });
