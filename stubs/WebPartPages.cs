@@ -18,7 +18,6 @@ namespace Microsoft.SharePoint.WebPartPages
 
     public enum Storage
     {
-        None,
         Personal,
         Shared
     }

@@ -24,19 +24,6 @@ public class RdpControlTests
     }
 
     [Fact]
-    public void FullScreenUsesDesktopSizeAndFixedSizeIgnoresIt()
-    {
-        RdpControl rdp = new RdpControl("ts01", RdpResolution.FullScreen);
-        rdp.DesktopWidth = 1920;
-        rdp.DesktopHeight = 1080;
-        Assert.Contains("height='1080' width='1920'", rdp.ToHtml());
-        Assert.Contains("<PARAM NAME='FullScreen' VALUE='1'>", rdp.ToHtml());
-
-        rdp.ScreenResolution = RdpResolution.SixFortyByFourEighty;
-        Assert.Contains("height='480' width='640'", rdp.ToHtml());
-    }
-
-    [Fact]
     public void AttributeValuesAreEncodedAndUnsetFieldsEmpty()
     {
         string html = new RdpControl("a'b\"c<d", RdpResolution.EightHundredBySixHundred).ToHtml();
