@@ -117,7 +117,7 @@ namespace Microsoft.RemoteDesktop
         Category("RDP Configuration"),
         FriendlyName("Start Connected?"),
         Description("Bypass form and attempt connection when page loads.  Requires that the server name is entered."),
-        DefaultValue(true),
+        DefaultValue(false),
         Browsable(true)]
         public bool StartConnected
         {
@@ -321,7 +321,7 @@ namespace Microsoft.RemoteDesktop
             }
 
             // add the rdp and our status label
-            rdpObject.Text = "<table style='font-family=tahoma'><tr><td>" + 
+            rdpObject.Text = "<table style='font-family:tahoma'><tr><td>" + 
                 rdpControl.ToHtml() + "</td></tr><tr><td align='center'><span " +
                 "id='connectionStatus'>Attempting connection to: </span><span " +
                 "id='serverName'>" + HttpUtility.HtmlEncode(rdpControl.ServerName) + "</span></td></tr></table>";
@@ -637,6 +637,12 @@ namespace Microsoft.RemoteDesktop
             sb.Append("MsRdp.AdvancedSettings2.RedirectPrinters   = TRUE\n");
             sb.Append("MsRdp.AdvancedSettings2.RedirectPorts      = FALSE\n");
             sb.Append("MsRdp.AdvancedSettings2.RedirectSmartCards = FALSE\n");
+            // On the Start Connected path the Connect button's script never filled the size boxes,
+            // so a full screen desktop takes the screen size here.
+            sb.Append("if MsRdp.FullScreen then\n");
+            sb.Append("MsRdp.DesktopWidth = screen.width\n");
+            sb.Append("MsRdp.DesktopHeight = screen.height\n");
+            sb.Append("end if\n");
             sb.Append("end sub\n");
             sb.Append("sub ReturnToConnectPage()\n");
             // This reloads the same URL, which brings back the connect form as long as

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.IO;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -128,6 +129,10 @@ public class RemoteDesktopWebPartTests
         html = Render(Host(new RemoteDesktopWebPart { StartConnected = true }));
         Assert.Contains("value=\"Connect\"", html);
         Assert.DoesNotContain("<OBJECT", html);
+
+        // A setting equal to its declared default is not saved, so turning it on must differ from it.
+        RemoteDesktopWebPart saved = new RemoteDesktopWebPart { StartConnected = true };
+        Assert.True(TypeDescriptor.GetProperties(saved)["StartConnected"].ShouldSerializeValue(saved));
     }
 
     [Fact]
