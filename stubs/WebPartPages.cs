@@ -1,6 +1,7 @@
 // Stand-in for the portal host's Web Part base classes (the page host that loads Web Parts is not
 // available here). Only the members that src/ uses: the base class, which is a naming container
-// and renders through RenderWebPart, and the two attributes and the enum on the saved settings.
+// and renders through RenderWebPart, and the two attributes and the enum on the saved settings;
+// only the host reads the attributes, so they keep no value.
 namespace Microsoft.SharePoint.WebPartPages
 {
     using System;
@@ -22,35 +23,13 @@ namespace Microsoft.SharePoint.WebPartPages
         Shared
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
     public sealed class WebPartStorageAttribute : Attribute
     {
-        private Storage storage;
-
-        public WebPartStorageAttribute(Storage storage)
-        {
-            this.storage = storage;
-        }
-
-        public Storage Storage
-        {
-            get{ return storage; }
-        }
+        public WebPartStorageAttribute(Storage storage) { }
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
     public sealed class FriendlyNameAttribute : Attribute
     {
-        private string friendlyName;
-
-        public FriendlyNameAttribute(string friendlyName)
-        {
-            this.friendlyName = friendlyName;
-        }
-
-        public string FriendlyName
-        {
-            get{ return friendlyName; }
-        }
+        public FriendlyNameAttribute(string friendlyName) { }
     }
 }
