@@ -52,8 +52,8 @@ namespace Microsoft.RemoteDesktop
         protected Literal rdpObject;
         protected TextBox txtDesktopHeight;
         protected TextBox txtDesktopWidth;
-        protected System.Web.UI.WebControls.TableRow row5;
-        protected System.Web.UI.WebControls.TableRow row6;
+        protected System.Web.UI.WebControls.TableRow tblRowUserName;
+        protected System.Web.UI.WebControls.TableRow tblRowDomain;
 
         protected System.Web.UI.WebControls.Label lblStatus;
 
@@ -191,7 +191,7 @@ namespace Microsoft.RemoteDesktop
             base.CreateChildControls();
 
             // Create the form; it is only rendered when we don't go straight to the connection
-            IntitializeTableForm();
+            InitializeTableForm();
             // The table is always added to Controls, even when it won't be rendered. Its controls
             // have to exist so postback data and events, such as the connect click and the
             // checkbox toggle, can be matched to them.
@@ -247,9 +247,9 @@ namespace Microsoft.RemoteDesktop
         /// <param name="bVisible">bool indicating visibility</param>
         private void UserNameDomainVisible(bool bVisible)
         {
-            // Rows 5 and 6 are the user name and domain rows. Both must be toggled together.
-            row5.Visible = bVisible;
-            row6.Visible = bVisible;        
+            // The user name and domain rows must be toggled together.
+            tblRowUserName.Visible = bVisible;
+            tblRowDomain.Visible = bVisible;        
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace Microsoft.RemoteDesktop
             // if we're starting connected, there's no reason to load the form
             if(this.startConnected && this.serverName != null){
                 // On this path the dropdown and text boxes still hold the saved property values
-                // that IntitializeTableForm put into them. So the saved settings are what gets
+                // that InitializeTableForm put into them. So the saved settings are what gets
                 // used.
                 this.CreateRdpObject();
             // otherwise, show the form
@@ -337,7 +337,7 @@ namespace Microsoft.RemoteDesktop
         /// Initializes the HTML form where the user specifies
         /// the Server name they wish to connect to.
         /// </summary>
-        private void IntitializeTableForm()
+        private void InitializeTableForm()
         {
 
             // This sample WebPart builder should look as close to the
@@ -443,15 +443,15 @@ namespace Microsoft.RemoteDesktop
             tblConnectionInfo.Rows.Add(tblCheck);
 
             // Username
-            this.row5 = new TableRow();
-            this.row5.Visible = false;            
+            this.tblRowUserName = new TableRow();
+            this.tblRowUserName.Visible = false;            
 
             TableCell tblUserName = new TableCell();
             tblUserName.HorizontalAlign = HorizontalAlign.Right;
             lblUserName = new Label();
             lblUserName.Text = "&nbsp;&nbsp;&nbsp;&nbsp;<u>U</u>ser Name:&nbsp;&nbsp;";
             tblUserName.Controls.Add(lblUserName);
-            this.row5.Cells.Add(tblUserName);
+            this.tblRowUserName.Cells.Add(tblUserName);
 
             TableCell tblUserNameCell2 = new TableCell();
             tblUserNameCell2.Text = "";
@@ -462,18 +462,18 @@ namespace Microsoft.RemoteDesktop
             txtUserName.ForeColor = tblConnectionInfo.ForeColor;
             txtUserName.Text = this.userName;
             tblUserNameCell2.Controls.Add(txtUserName);
-            this.row5.Cells.Add(tblUserNameCell2);
-            tblConnectionInfo.Rows.Add(this.row5);
+            this.tblRowUserName.Cells.Add(tblUserNameCell2);
+            tblConnectionInfo.Rows.Add(this.tblRowUserName);
 
             // Domain            
-            this.row6 = new TableRow();
-            this.row6.Visible = false;
+            this.tblRowDomain = new TableRow();
+            this.tblRowDomain.Visible = false;
             TableCell tblDomain = new TableCell();
             tblDomain.HorizontalAlign = HorizontalAlign.Right;
             lblDomain = new Label();
             lblDomain.Text = "&nbsp;&nbsp;&nbsp;&nbsp;<u>D</u>omain:&nbsp;&nbsp;";
             tblDomain.Controls.Add(lblDomain);
-            this.row6.Cells.Add(tblDomain);
+            this.tblRowDomain.Cells.Add(tblDomain);
 
             TableCell tblDomainCell2 = new TableCell();
             tblDomainCell2.Text = "";
@@ -486,8 +486,8 @@ namespace Microsoft.RemoteDesktop
             txtDomain.Text = this.domain;
 
             tblDomainCell2.Controls.Add(txtDomain);
-            this.row6.Cells.Add(tblDomainCell2);
-            tblConnectionInfo.Rows.Add(this.row6);
+            this.tblRowDomain.Cells.Add(tblDomainCell2);
+            tblConnectionInfo.Rows.Add(this.tblRowDomain);
 
             // Button
             TableRow tblRowButton = new TableRow();
