@@ -315,7 +315,7 @@ namespace Microsoft.RemoteDesktop
             // and they hold the screen size copied in by the client script before postback. If
             // that script didn't run, they keep their default of "400". Text that isn't a number
             // throws here.
-            if( (int) rdpControl.ScreenResolution == 0){
+            if( rdpControl.ScreenResolution == RdpResolution.FullScreen){
                 rdpControl.DesktopHeight = Convert.ToInt32(txtDesktopHeight.Text);
                 rdpControl.DesktopWidth = Convert.ToInt32(txtDesktopWidth.Text);
             }
