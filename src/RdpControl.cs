@@ -20,7 +20,7 @@ namespace Microsoft.RemoteDesktop
     public string UserName{get{return _sUserName; } set{_sUserName = value;}}
     public string Domain{get{return _sDomain; } set{_sDomain = value;}}
     /// <summary>
-    /// Forces a trailing backslash so line 110 can append the cab file name directly; null leaves
+    /// Forces a trailing backslash so ToHtml can append the cab file name directly; null leaves
     /// the previous path in place.
     /// </summary>
     public string ActiveXPath{get{return _sActiveXPath; } set{ if (value != null) { if (!value.EndsWith("\\")) _sActiveXPath = value + @"\"; else _sActiveXPath = value; }}}
